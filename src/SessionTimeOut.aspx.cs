@@ -16,6 +16,6 @@ public partial class SessionTimeOut : PageBase
 
     protected void btnConectar_Click(object sender, EventArgs e)
     {
-        Response.Redirect("default.aspx");
+        Response.Redirect("Default.aspx");
     }
 }

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Includes_Controles_RalsaraNumerico" %>
+<asp:TextBox ID="txt" runat="server" CssClass="numero" />
