@@ -299,7 +299,7 @@ public partial class BuscarSala : PageBase, System.Web.SessionState.IRequiresSes
             bool? Audio = null;
             if (cboVideoAudio.SelectedValue != string.Empty)
             {
-                if (cboVideoAudio.SelectedValue.ToLower() == "a")
+                if (cboVideoAudio.SelectedValue.ToLower() == "v")
                 {
                     Video = true;
                 }
@@ -618,7 +618,7 @@ public partial class BuscarSala : PageBase, System.Web.SessionState.IRequiresSes
         bool? Audio = null;
         if (cboVideoAudio.SelectedValue != string.Empty)
         {
-            if (cboVideoAudio.SelectedValue.ToLower() == "a")
+            if (cboVideoAudio.SelectedValue.ToLower() == "v")
             {
                 Video = true;
             }

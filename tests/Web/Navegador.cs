@@ -26,6 +26,7 @@ namespace GRSalas.Tests.Web
         public Navegador()
         {
             cliente = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
+            cliente.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux x86_64) Firefox/115.0");
         }
 
         public string Get(string url) => Enviar(new Uri(Url, url), null);
