@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="Includes_Toolbar" %>
+<%@ Control Language="C#" Inherits="Includes_Toolbar" EnableViewState="false" %>
 <div class="toolbar">
     <h2 class="titulo"><asp:Literal ID="litTitulo" runat="server" /></h2>
     <asp:Button ID="btnBuscar" runat="server" Text="Buscar" CommandName="Buscar_Click" OnClick="Pulsar" />

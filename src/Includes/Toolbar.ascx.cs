@@ -19,7 +19,7 @@ public partial class Includes_Toolbar : UserControl
         set { litTitulo.Text = value; }
     }
 
-    /// <summary>Si se muestra el botón de eliminar (solo si la página tiene Eliminar_Click).</summary>
+    /// <summary>Si se muestra el botón de eliminar (solo si la página tiene Eliminar_Click; no se guarda entre envíos).</summary>
     public bool Eliminar
     {
         get { return BotonEliminar.Visible; }

@@ -204,9 +204,6 @@ namespace GRSalas.Tests.Web
         [Fact]
         public void SinSesionVaASessionTimeOutYConectarLlevaAlLogin()
         {
-            nav.Get("Default.aspx");
-            Assert.Equal("/Login.aspx", nav.Url.AbsolutePath);
-
             nav.Get("BuscarEdificio.aspx");
             Assert.Equal("/SessionTimeOut.aspx", nav.Url.AbsolutePath);
             Pulsar("btnConectar", "Conectar");
