@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")/.."
 RAIZ="$(pwd)"
 RUN=/tmp/grsalas-sitio
-mkdir -p "$RUN" /tmp/grsalas-correo
+mkdir -p "$RUN" /tmp/grsalas-correo/cur /tmp/grsalas-correo/new /tmp/grsalas-correo/tmp
 
 # Sin los descriptores heredados (p. ej. el de flock): los servidores los guardarían abiertos.
 for fd in $(ls /proc/$$/fd); do
@@ -36,7 +36,7 @@ faltan=""
 command -v mono >/dev/null || faltan="$faltan mono-complete"
 command -v fastcgi-mono-server4 >/dev/null || faltan="$faltan mono-fastcgi-server4"
 command -v nginx >/dev/null || faltan="$faltan nginx-light"
-command -v python3 >/dev/null || faltan="$faltan python3"
+/usr/bin/python3 -c "import aiosmtpd" 2>/dev/null || faltan="$faltan python3-aiosmtpd"
 if [ -n "$faltan" ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y $faltan
@@ -73,7 +73,7 @@ http {
 }
 CONF
 
-setsid python3 scripts/correo.py 2525 /tmp/grsalas-correo </dev/null >"$RUN/correo.log" 2>&1 &
+setsid /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox /tmp/grsalas-correo </dev/null >"$RUN/correo.log" 2>&1 &
 echo $! > "$RUN/correo.pid"
 setsid fastcgi-mono-server4 /applications=/:"$RAIZ/src" /socket=tcp:127.0.0.1:9000 \
     </dev/null >"$RUN/fastcgi.log" 2>&1 &

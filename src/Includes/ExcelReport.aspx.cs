@@ -71,15 +71,10 @@ public class Includes_ExcelReport : PageBase
             || tipo == typeof(DateTime) || tipo == typeof(TimeSpan) || tipo == typeof(Guid);
     }
 
-    /// <summary>Valor como celda: entre comillas si hace falta; el texto que empieza como una fórmula, con un apóstrofo delante.</summary>
+    /// <summary>Valor como celda (entre comillas si hace falta).</summary>
     private static string Celda(object valor)
     {
         string texto = Convert.ToString(valor, CultureInfo.CurrentCulture) ?? string.Empty;
-        if (valor is string && texto.Length > 0 && "=+-@".IndexOf(texto[0]) >= 0)
-        {
-            texto = "'" + texto;
-        }
-
         if (texto.IndexOfAny(new[] { ';', '"', '\r', '\n' }) >= 0)
         {
             texto = "\"" + texto.Replace("\"", "\"\"") + "\"";

@@ -216,7 +216,7 @@ namespace GRSalas.Tests.Web
             const string correos = "/tmp/grsalas-correo";
             string log = Ralsara.Utils.Rutas.Log;
             long antes = File.Exists(log) ? new FileInfo(log).Length : 0;
-            string[] enviados = Directory.Exists(correos) ? Directory.GetFiles(correos) : new string[0];
+            string[] enviados = Directory.Exists(correos) ? Directory.GetFiles(correos, "*", SearchOption.AllDirectories) : new string[0];
 
             nav.IniciarSesion("nadie@ralvavex.com", "nadie");
 
@@ -228,7 +228,7 @@ namespace GRSalas.Tests.Web
                 Assert.Contains("|Excepcion|", new StreamReader(fichero, Encoding.UTF8).ReadToEnd());
             }
 
-            Assert.Contains(Directory.GetFiles(correos).Except(enviados), f => File.ReadAllText(f).Contains("Excepcion Lanzada en GRSalas"));
+            Assert.Contains(Directory.GetFiles(correos, "*", SearchOption.AllDirectories).Except(enviados), f => File.ReadAllText(f).Contains("Excepcion Lanzada en GRSalas"));
         }
     }
 }
