@@ -1,5 +1,6 @@
 #!/bin/bash
-# Instala (si falta) y arranca PostgreSQL, y crea de nuevo la base de datos grsalas desde db/.
+# Instala (si falta) y arranca PostgreSQL, y crea de nuevo la base de datos grsalas desde db/
+# (con --conservar, solo si aún no existe).
 # Idempotente; se ejecuta como root en Debian.
 set -euo pipefail
 export PGOPTIONS='-c client_min_messages=warning'
@@ -26,6 +27,9 @@ como_postgres() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qAt "$@"; }
 
 if [ "$(como_postgres -c "SELECT 1 FROM pg_roles WHERE rolname = 'grsalas'")" != "1" ]; then
     como_postgres -c "CREATE ROLE grsalas LOGIN PASSWORD 'grsalas'"
+fi
+if [ "${1:-}" = "--conservar" ] && [ "$(como_postgres -c "SELECT 1 FROM pg_database WHERE datname = 'grsalas'")" = "1" ]; then
+    exit 0
 fi
 como_postgres -c "DROP DATABASE IF EXISTS grsalas WITH (FORCE)"
 como_postgres -c "CREATE DATABASE grsalas OWNER grsalas ENCODING 'UTF8' LC_COLLATE 'C.UTF-8' LC_CTYPE 'C.UTF-8' TEMPLATE template0"

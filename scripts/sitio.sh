@@ -1,7 +1,7 @@
 #!/bin/bash
 # Compila src/ y arranca el sitio: fastcgi-mono-server4 (127.0.0.1:9000, raíz src/) detrás de nginx
 # en http://127.0.0.1:8080/, y el SMTP de pruebas (127.0.0.1:2525, correos en /tmp/grsalas-correo).
-# "bash scripts/sitio.sh stop" los para. Supone que scripts/db.sh ya se ejecutó.
+# "bash scripts/sitio.sh stop" los para. Arranca PostgreSQL y crea la base de datos si aún no existe (scripts/db.sh).
 set -e
 cd "$(dirname "$0")/.."
 RAIZ="$(pwd)"
@@ -42,6 +42,7 @@ if [ -n "$faltan" ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y $faltan
 fi
 
+bash scripts/db.sh --conservar
 dotnet build src/GRSalas.csproj
 parar
 
