@@ -25,14 +25,17 @@ namespace RALVAVEX.GRSalas.BC
         /// <summary>Carga el idioma de esa cultura (p. ej. "es-ES"); si no existe, ID_IDIOMA queda 0.</summary>
         public IDIOMA(string cultura)
         {
-            BaseDatos.Recorrer("SELECT * FROM idioma WHERE lower(cultura) = lower(@p0)", Llenar, cultura);
+            BaseDatos.Recorrer("SELECT * FROM idioma WHERE lower(cultura) = lower(@p0)", r => Llenar(r, this), cultura);
         }
 
-        private void Llenar(IDataRecord r)
+        /// <summary>El idioma de una fila con id_idioma, cultura y desc_idioma (en <paramref name="idioma"/> o en uno nuevo).</summary>
+        internal static IDIOMA Llenar(IDataRecord r, IDIOMA idioma = null)
         {
-            ID_IDIOMA = (int)r["id_idioma"];
-            CULTURA = (string)r["cultura"];
-            DESC_IDIOMA = (string)r["desc_idioma"];
+            idioma = idioma ?? new IDIOMA();
+            idioma.ID_IDIOMA = (int)r["id_idioma"];
+            idioma.CULTURA = (string)r["cultura"];
+            idioma.DESC_IDIOMA = (string)r["desc_idioma"];
+            return idioma;
         }
 
         #endregion
@@ -53,12 +56,7 @@ namespace RALVAVEX.GRSalas.BC
 
         private static List<IDIOMA> Leer(string orden)
         {
-            return BaseDatos.Leer("SELECT * FROM idioma ORDER BY " + orden, r =>
-            {
-                IDIOMA i = new IDIOMA();
-                i.Llenar(r);
-                return i;
-            });
+            return BaseDatos.Leer("SELECT * FROM idioma ORDER BY " + orden, r => Llenar(r));
         }
 
         #endregion

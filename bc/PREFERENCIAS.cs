@@ -70,7 +70,7 @@ namespace RALVAVEX.GRSalas.BC
                 id = BaseDatos.Valor<int?>(r, "id_time_zone");
                 TIME_ZONE = id.HasValue ? new TIME_ZONE { ID_TIME_ZONE = id.Value, DESC_TIME_ZONE = (string)r["desc_time_zone"] } : null;
                 id = BaseDatos.Valor<int?>(r, "id_idioma");
-                IDIOMA = id.HasValue ? new IDIOMA { ID_IDIOMA = id.Value, CULTURA = (string)r["cultura"], DESC_IDIOMA = (string)r["desc_idioma"] } : null;
+                IDIOMA = id.HasValue ? IDIOMA.Llenar(r) : null;
             }, email);
         }
 

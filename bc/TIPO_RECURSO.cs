@@ -45,7 +45,7 @@ namespace RALVAVEX.GRSalas.BC
                     ID_TIPO_RECURSO = (int)r["id_tipo_recurso"],
                     ID_IDIOMA = (int)r["id_idioma"],
                     DESC_TIPO_RECURSO = (string)r["desc_tipo_recurso"],
-                    IDIOMA = new IDIOMA { ID_IDIOMA = (int)r["id_idioma"], CULTURA = (string)r["cultura"], DESC_IDIOMA = (string)r["desc_idioma"] }
+                    IDIOMA = IDIOMA.Llenar(r)
                 }, id);
         }
 

@@ -14,8 +14,7 @@ namespace GRSalas.Tests.Web
     public class DefaultTests : IDisposable
     {
         private const string Admin = "admin@ralvavex.com";
-        private const string Contenido = "ctl00$ContentPlaceHolder$";
-        private readonly string marca = Guid.NewGuid().ToString("N");
+                private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
         private int sala;
 
@@ -71,7 +70,7 @@ namespace GRSalas.Tests.Web
         private List<int> Reservas() => Regex.Matches(nav.Html, @"value=""(\d+)""[^>]*name=""[^""]*grdMisReservas\$ctl\d+\$txtReserva\$txt""")
             .Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToList();
 
-        private string Pulsar(string boton, string texto) => nav.Post(new Dictionary<string, string> { [Contenido + boton] = texto });
+        private string Pulsar(string boton, string texto) => nav.Post(new Dictionary<string, string> { [Navegador.Contenido + boton] = texto });
 
         #endregion
 
@@ -188,12 +187,12 @@ namespace GRSalas.Tests.Web
 
             nav.Get("Default.aspx");
             nav.Evento("filaSeleccionadaMisReservas", Indice(serie));
-            Assert.Contains(Contenido + "rdbAbrirReserva", nav.Html);
+            Assert.Contains(Navegador.Contenido + "rdbAbrirReserva", nav.Html);
             Pulsar("btnCancelar", "Cancelar");
             Assert.NotNull(Fila("grdMisReservas", serie));
 
             nav.Evento("filaSeleccionadaMisReservas", Indice(serie));
-            nav.Post(new Dictionary<string, string> { [Contenido + "rdbAbrirReserva"] = "1", [Contenido + "btnAceptar"] = "Aceptar" });
+            nav.Post(new Dictionary<string, string> { [Navegador.Contenido + "rdbAbrirReserva"] = "1", [Navegador.Contenido + "btnAceptar"] = "Aceptar" });
             Assert.Equal("/Reserva.aspx", nav.Url.AbsolutePath);
 
             nav.Get("Default.aspx");

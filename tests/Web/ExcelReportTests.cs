@@ -9,7 +9,7 @@ namespace GRSalas.Tests.Web
     /// <summary>Exportar a Excel desde BuscarEdificio (Includes/ExcelReport.aspx).</summary>
     public class ExcelReportTests : IDisposable
     {
-        private const string C = "ctl00$ContentPlaceHolder$";
+        private const string C = Navegador.Contenido;
         private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
 

@@ -12,6 +12,9 @@ namespace GRSalas.Tests.Web
     /// devueltos con sus campos ocultos y los valores actuales de sus controles.</summary>
     public sealed class Navegador : IDisposable
     {
+        /// <summary>Prefijo de los nombres de los controles del contenido de las páginas maestras.</summary>
+        public const string Contenido = "ctl00$ContentPlaceHolder$";
+
         private readonly HttpClient cliente;
 
         public CookieContainer Cookies { get; } = new CookieContainer();

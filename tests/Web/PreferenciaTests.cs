@@ -10,8 +10,7 @@ namespace GRSalas.Tests.Web
     public class PreferenciaTests : IDisposable
     {
         private const string Admin = "admin@ralvavex.com";
-        private const string Contenido = "ctl00$ContentPlaceHolder$";
-        private readonly string marca = Guid.NewGuid().ToString("N");
+                private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
         private readonly EDIFICIO edificio;
         private readonly int sala;
@@ -45,16 +44,16 @@ namespace GRSalas.Tests.Web
 
         /// <summary>Cambia una lista con AutoPostBack.</summary>
         private void Elegir(string lista, object valor) =>
-            nav.Post(new Dictionary<string, string> { [Contenido + lista] = valor.ToString(), ["__EVENTTARGET"] = Contenido + lista });
+            nav.Post(new Dictionary<string, string> { [Navegador.Contenido + lista] = valor.ToString(), ["__EVENTTARGET"] = Navegador.Contenido + lista });
 
         private void Pulsar(string boton, string texto, Dictionary<string, string> campos = null)
         {
             campos = campos ?? new Dictionary<string, string>();
-            campos[Contenido + "ToolbarEdicion$" + boton] = texto;
+            campos[Navegador.Contenido + "ToolbarEdicion$" + boton] = texto;
             nav.Post(campos);
         }
 
-        private string Elegido(string lista) => nav.Campos()[Contenido + lista];
+        private string Elegido(string lista) => nav.Campos()[Navegador.Contenido + lista];
 
         #endregion
 
@@ -70,7 +69,7 @@ namespace GRSalas.Tests.Web
             Assert.Contains("Sala " + marca, nav.Texto);
             Pulsar("btnGuardar", "Guardar", new Dictionary<string, string>
             {
-                [Contenido + "cboSala"] = sala.ToString(), [Contenido + "cboZonaHoraria"] = "3", [Contenido + "cboIdioma"] = "2"
+                [Navegador.Contenido + "cboSala"] = sala.ToString(), [Navegador.Contenido + "cboZonaHoraria"] = "3", [Navegador.Contenido + "cboIdioma"] = "2"
             });
 
             Assert.Equal("/Default.aspx", nav.Url.AbsolutePath);

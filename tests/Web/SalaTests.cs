@@ -10,7 +10,7 @@ namespace GRSalas.Tests.Web
     /// <summary>BuscarSala en el sitio en marcha,, con salas propias.</summary>
     public class SalaTests : IDisposable
     {
-        private const string C = "ctl00$ContentPlaceHolder$";
+        private const string C = Navegador.Contenido;
         private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
         private object edificio;

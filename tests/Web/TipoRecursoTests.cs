@@ -10,7 +10,7 @@ namespace GRSalas.Tests.Web
     /// <summary>BuscarTipoRecurso y TipoRecurso en el sitio en marcha.</summary>
     public class TipoRecursoTests : IDisposable
     {
-        private const string C = "ctl00$ContentPlaceHolder$";
+        private const string C = Navegador.Contenido;
         private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
 

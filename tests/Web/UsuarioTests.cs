@@ -8,7 +8,7 @@ namespace GRSalas.Tests.Web
     /// <summary>BuscarUsuario, Usuario y BuscarUsuarioGesusu en el sitio en marcha.</summary>
     public class UsuarioTests : IDisposable
     {
-        private const string C = "ctl00$ContentPlaceHolder$";
+        private const string C = Navegador.Contenido;
         private readonly string marca = Guid.NewGuid().ToString("N").Substring(0, 12);
         private readonly Navegador nav = new Navegador();
 
