@@ -209,22 +209,4 @@ public class ServidorPagina
 
         servidor.Transfer(ruta, conservarFormulario);
     }
-
-    /// <summary>Texto codificado para HTML.</summary>
-    public string HtmlEncode(string texto)
-    {
-        return servidor.HtmlEncode(texto);
-    }
-
-    /// <summary>Texto codificado para una URL.</summary>
-    public string UrlEncode(string texto)
-    {
-        return servidor.UrlEncode(texto);
-    }
-
-    /// <summary>Ruta física de una ruta virtual.</summary>
-    public string MapPath(string ruta)
-    {
-        return servidor.MapPath(ruta);
-    }
 }
