@@ -22,9 +22,13 @@ public class Login : PageBase
 
     #region "Eventos página"
 
-    /// <summary>Rellena los idiomas (elegido el de la sesión, la cookie o el idioma por defecto) y muestra el error recibido.</summary>
+    /// <summary>Termina el inicio de sesión anterior, rellena los idiomas (elegido el de la sesión, la cookie o el idioma por defecto)
+    /// y muestra el error recibido.</summary>
     protected void Page_Load(object sender, EventArgs e)
     {
+        //Sin usuario en la sesión, Default valida el correo y la contraseña que se envíen
+        Session.Remove("USUARIO_SESION");
+
         if (!string.IsNullOrEmpty(Request["error"]))
         {
             lblError.Text = HttpUtility.HtmlEncode(Request["error"]);

@@ -45,6 +45,19 @@ namespace RALVAVEX.GRSalas.BC.WSRalvavexBuscador
 
         /// <summary>Puestos (empresas) de la persona.</summary>
         public WsPersonaPuesto[] PERSONA_PUESTO { get; set; }
+
+        /// <summary>La misma persona (ID_PERSONA), aunque venga de otra llamada: Union la da una sola vez.</summary>
+        public override bool Equals(object obj)
+        {
+            WsPersona otra = obj as WsPersona;
+            return otra != null && otra.ID_PERSONA == ID_PERSONA;
+        }
+
+        /// <summary>Según ID_PERSONA, como Equals.</summary>
+        public override int GetHashCode()
+        {
+            return ID_PERSONA;
+        }
     }
 
     /// <summary>Cliente del servicio de maestros.</summary>

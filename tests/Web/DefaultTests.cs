@@ -101,8 +101,9 @@ namespace GRSalas.Tests.Web
         }
 
         [Fact]
-        public void ContrasenaIncorrectaVuelveAlLoginConElMotivo()
+        public void ContrasenaIncorrectaVuelveAlLoginConElMotivoAunqueHayaSesion()
         {
+            nav.IniciarSesion();
             nav.IniciarSesion(passwd: "mala");
 
             Assert.Contains("Usuario o contraseña incorrectos", nav.Texto);

@@ -118,6 +118,7 @@ namespace GRSalas.Tests.Web
         {
             nav.IniciarSesion();
             nav.Get("/BuscarUsuarioGesusu.aspx");
+            Assert.Contains("[3  registros]", nav.Texto);
             Assert.Contains("luis.martin@ralvavex.com", nav.Html);
             Assert.Contains("marta.ruiz@ralvavex.com", nav.Html);
             Assert.DoesNotContain("jorge.diaz@ralvavex.com", nav.Html);
