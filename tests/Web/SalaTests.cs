@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GRSalas.Tests.Web
 {
-    /// <summary>BuscarSala en el sitio en marcha,, con salas propias.</summary>
+    /// <summary>BuscarSala y Sala en el sitio en marcha, con salas propias.</summary>
     public class SalaTests : IDisposable
     {
         private const string C = Navegador.Contenido;
@@ -142,6 +142,34 @@ namespace GRSalas.Tests.Web
 
             Pulsar("ToolbarBusqueda$btnNuevo");
             Assert.Equal("/Sala.aspx", nav.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void NuevaSalaConUnRecursoSeEncuentraSeEditaYSeElimina()
+        {
+            edificio = Edificio();
+            object tipo = BaseDatos.Escalar("INSERT INTO tipo_recurso (desc_tipo_recurso) VALUES (@p0) RETURNING id_tipo_recurso", "R " + marca);
+            Abrir();
+            Pulsar("ToolbarBusqueda$btnNuevo");
+            Pulsar("cboPais", "1");
+            string recurso = Regex.Match(nav.Html, "name=\"([^\"]*cblTiposRecurso\\$\\d+)\" value=\"" + tipo + "\"").Groups[1].Value;
+            var ficha = new Dictionary<string, string> { [C + "cboEdificio"] = edificio.ToString(), [recurso] = tipo.ToString(), [C + "ToolbarEdicion$btnGuardar"] = "Guardar" };
+            nav.Post(ficha);
+            Assert.Contains("El nombre de la sala es obligatorio.", nav.Texto);
+
+            ficha[C + "txtNombre$txt"] = "Nueva " + marca;
+            nav.Post(ficha);
+            Assert.Equal("/BuscarSala.aspx?existeFiltro=true", nav.Url.PathAndQuery);
+            Assert.Equal(new[] { "Nueva " + marca }, Buscar("cboTipoRecurso", tipo.ToString()));
+
+            nav.Evento("filaSeleccionada", "0");
+            Assert.Contains(recurso + "\" checked=\"checked\"", nav.Html);
+            nav.Post(new Dictionary<string, string> { [C + "txtNombre$txt"] = "Cambiada " + marca, [C + "ToolbarEdicion$btnGuardar"] = "Guardar" });
+            Assert.Equal(new[] { "Cambiada " + marca }, Buscar("cboTipoRecurso", tipo.ToString()));
+
+            nav.Evento("filaSeleccionada", "0");
+            Pulsar("ToolbarEdicion$BotonEliminar", "Eliminar");
+            Assert.Empty(Buscar());
         }
 
         [Fact]
