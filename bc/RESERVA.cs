@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Npgsql;
 using RALVAVEX.GRSalas.BC.Util;
 
 namespace RALVAVEX.GRSalas.BC
@@ -11,40 +12,117 @@ namespace RALVAVEX.GRSalas.BC
         #region Propiedades
 
         public int ID_RESERVA { get; set; }
+        public int ID_SALA { get; set; }
+
+        /// <summary>Correo de quien reserva.</summary>
+        public string EMAIL_USUARIO { get; set; }
+        public string ASUNTO { get; set; }
 
         /// <summary>Número de repeticiones de la serie.</summary>
         public int? REPETICIONES { get; set; }
+
+        /// <summary>Tipos de recurso que pide cada repetición de una reserva nueva (nunca null).</summary>
+        public List<int> TIPOS_RECURSO { get; set; }
 
         #endregion
 
         #region Constructores
 
-        /// <summary>Carga la reserva con ese identificador.</summary>
-        public RESERVA(int id)
+        /// <summary>Reserva nueva.</summary>
+        public RESERVA()
         {
-            BaseDatos.Recorrer("SELECT id_reserva, repeticiones FROM reserva WHERE id_reserva = @p0", r =>
+            TIPOS_RECURSO = new List<int>();
+        }
+
+        /// <summary>Carga la reserva con ese identificador.</summary>
+        public RESERVA(int id) : this()
+        {
+            BaseDatos.Recorrer("SELECT * FROM reserva WHERE id_reserva = @p0", r =>
             {
                 ID_RESERVA = (int)r["id_reserva"];
+                ID_SALA = (int)r["id_sala"];
+                EMAIL_USUARIO = (string)r["email_usuario"];
+                ASUNTO = BaseDatos.Valor<string>(r, "asunto");
                 REPETICIONES = BaseDatos.Valor<int?>(r, "repeticiones");
             }, id);
         }
 
         #endregion
 
+        #region Guardar
+
+        /// <summary>
+        /// Reserva nueva (ID_RESERVA 0): la guarda con REPETICIONES repeticiones semanales pendientes desde la fecha y a las horas
+        /// de <paramref name="repeticion"/>, y una petición sin gestionar por tipo de recurso y repetición.
+        /// Reserva guardada: cambia el asunto y la fecha y horas de esa repetición o, con ID_REPETICION 0, las horas de todas.
+        /// </summary>
+        public void Guardar(RESERVA_REPETICION repeticion)
+        {
+            List<string> errores = new List<string>();
+            if (ID_SALA <= 0) errores.Add("Debe seleccionar una sala.");
+            if (repeticion.FECHA == DateTime.MinValue) errores.Add("La fecha es obligatoria.");
+            if (repeticion.HORA_INICIO >= repeticion.HORA_FIN) errores.Add("La hora de inicio debe ser anterior a la hora de fin.");
+            if (ID_RESERVA == 0 && !(REPETICIONES >= 1)) errores.Add("Debe haber al menos una repetición.");
+            BaseDatos.Comprobar(errores);
+
+            using (NpgsqlConnection conexion = BaseDatos.Abrir())
+            using (NpgsqlTransaction transaccion = conexion.BeginTransaction())
+            {
+                if (ID_RESERVA == 0)
+                {
+                    ID_RESERVA = (int)BaseDatos.Escalar(conexion, "INSERT INTO reserva (id_sala, email_usuario, asunto, repeticiones) " +
+                        "VALUES (@p0, @p1, @p2, @p3) RETURNING id_reserva", ID_SALA, EMAIL_USUARIO, ASUNTO, REPETICIONES);
+                    for (int i = 0; i < REPETICIONES; i++)
+                    {
+                        object idRepeticion = BaseDatos.Escalar(conexion, "INSERT INTO reserva_repeticion (id_reserva, fecha, hora_inicio, hora_fin) " +
+                            "VALUES (@p0, @p1, @p2::time, @p3::time) RETURNING id_repeticion", ID_RESERVA, repeticion.FECHA.AddDays(7 * i),
+                            repeticion.HORA_INICIO, repeticion.HORA_FIN);
+                        foreach (int idTipoRecurso in TIPOS_RECURSO)
+                        {
+                            BaseDatos.Ejecutar(conexion, "INSERT INTO reserva_repeticion_tipo_recurso (id_repeticion, id_tipo_recurso) VALUES (@p0, @p1)",
+                                idRepeticion, idTipoRecurso);
+                        }
+                    }
+                }
+                else
+                {
+                    BaseDatos.Ejecutar(conexion, "UPDATE reserva SET asunto = @p0 WHERE id_reserva = @p1", ASUNTO, ID_RESERVA);
+                    BaseDatos.Ejecutar(conexion, "UPDATE reserva_repeticion SET fecha = CASE WHEN @p3 = 0 THEN fecha ELSE @p0::date END, " +
+                        "hora_inicio = @p1::time, hora_fin = @p2::time WHERE id_reserva = @p4 AND (@p3 = 0 OR id_repeticion = @p3)",
+                        repeticion.FECHA, repeticion.HORA_INICIO, repeticion.HORA_FIN, repeticion.ID_REPETICION, ID_RESERVA);
+                }
+                transaccion.Commit();
+            }
+        }
+
+        #endregion
+
         #region Repeticiones y recursos
+
+        /// <summary>Las repeticiones de esta reserva, por fecha.</summary>
+        public List<RESERVA_REPETICION> ListarRepeticiones()
+        {
+            return LeerRepeticiones("", 0);
+        }
 
         /// <summary>La repetición de esta reserva con ese identificador, o null.</summary>
         public RESERVA_REPETICION ObtenerRepeticion(int idRepeticion)
         {
-            return BaseDatos.Leer("SELECT * FROM reserva_repeticion WHERE id_repeticion = @p0 AND id_reserva = @p1", r => new RESERVA_REPETICION
-            {
-                ID_REPETICION = (int)r["id_repeticion"],
-                ID_RESERVA = (int)r["id_reserva"],
-                FECHA = (DateTime)r["fecha"],
-                HORA_INICIO = (TimeSpan)r["hora_inicio"],
-                HORA_FIN = (TimeSpan)r["hora_fin"],
-                ESTADO = (string)r["estado"]
-            }, idRepeticion, ID_RESERVA).FirstOrDefault();
+            return LeerRepeticiones(" AND id_repeticion = @p1", idRepeticion).FirstOrDefault();
+        }
+
+        private List<RESERVA_REPETICION> LeerRepeticiones(string condicion, int idRepeticion)
+        {
+            return BaseDatos.Leer("SELECT * FROM reserva_repeticion WHERE id_reserva = @p0" + condicion + " ORDER BY fecha, hora_inicio",
+                r => new RESERVA_REPETICION
+                {
+                    ID_REPETICION = (int)r["id_repeticion"],
+                    ID_RESERVA = (int)r["id_reserva"],
+                    FECHA = (DateTime)r["fecha"],
+                    HORA_INICIO = (TimeSpan)r["hora_inicio"],
+                    HORA_FIN = (TimeSpan)r["hora_fin"],
+                    ESTADO = (string)r["estado"]
+                }, ID_RESERVA, idRepeticion);
         }
 
         /// <summary>Acepta la repetición (ESTADO "A").</summary>

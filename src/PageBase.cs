@@ -158,6 +158,19 @@ public class PageBase : Page
 
     #endregion
 
+    #region "Listas"
+
+    /// <summary>Elige en la lista el elemento de ese valor, si está en ella (un edificio o una sala de baja no están).</summary>
+    public void Seleccionar(ListControl lista, object valor)
+    {
+        if (lista.Items.FindByValue(valor.ToString()) != null)
+        {
+            lista.SelectedValue = valor.ToString();
+        }
+    }
+
+    #endregion
+
     #region "Avisos"
 
     /// <summary>Muestra un aviso (texto) en la zona de avisos de la página.</summary>

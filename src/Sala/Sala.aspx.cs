@@ -207,16 +207,9 @@ public class Sala : PageBase
                 cboTipoSala.SelectedValue = obj.TIPO_SALA;
 
                 //País y edificio de la sala (si el edificio ya es de baja no está en la lista)
-                EDIFICIO objEdificio = new EDIFICIO(obj.ID_EDIFICIO);
-                if (cboPais.Items.FindByValue(objEdificio.ID_PAIS.ToString()) != null)
-                {
-                    cboPais.SelectedValue = objEdificio.ID_PAIS.ToString();
-                }
+                Seleccionar(cboPais, new EDIFICIO(obj.ID_EDIFICIO).ID_PAIS);
                 RellenaEdificios(cboPais.SelectedValue);
-                if (cboEdificio.Items.FindByValue(obj.ID_EDIFICIO.ToString()) != null)
-                {
-                    cboEdificio.SelectedValue = obj.ID_EDIFICIO.ToString();
-                }
+                Seleccionar(cboEdificio, obj.ID_EDIFICIO);
 
                 foreach (ListItem item in cblTiposRecurso.Items)
                 {

@@ -17,20 +17,27 @@ namespace GRSalas.Tests.Web
                 private readonly string marca = Guid.NewGuid().ToString("N");
         private readonly Navegador nav = new Navegador();
         private int sala;
+        private object edificio;
 
         #region Datos
 
-        /// <summary>Reserva de Admin en una sala de la que es responsable, con una repetición pendiente por fecha.</summary>
-        private string Reserva(string nombre, int? repeticiones, params DateTime[] fechas)
+        /// <summary>Sala de la que Admin es responsable.</summary>
+        private int Sala()
         {
             if (sala == 0)
             {
-                object edificio = BaseDatos.Escalar("INSERT INTO edificio (desc_edificio, id_pais, id_time_zone) VALUES (@p0, 1, 1) RETURNING id_edificio", "Edificio " + marca);
+                edificio = BaseDatos.Escalar("INSERT INTO edificio (desc_edificio, id_pais, id_time_zone) VALUES (@p0, 1, 1) RETURNING id_edificio", "Edificio " + marca);
                 sala = (int)BaseDatos.Escalar("INSERT INTO sala (desc_sala, id_edificio, email_responsable) VALUES (@p0, @p1, @p2) RETURNING id_sala", "Sala " + marca, edificio, Admin);
             }
 
+            return sala;
+        }
+
+        /// <summary>Reserva de Admin en su sala, con una repetición pendiente por fecha.</summary>
+        private string Reserva(string nombre, int? repeticiones, params DateTime[] fechas)
+        {
             string asunto = nombre + " " + marca;
-            object id = BaseDatos.Escalar("INSERT INTO reserva (id_sala, email_usuario, asunto, repeticiones) VALUES (@p0, @p1, @p2, @p3) RETURNING id_reserva", sala, Admin, asunto, repeticiones);
+            object id = BaseDatos.Escalar("INSERT INTO reserva (id_sala, email_usuario, asunto, repeticiones) VALUES (@p0, @p1, @p2, @p3) RETURNING id_reserva", Sala(), Admin, asunto, repeticiones);
             foreach (DateTime fecha in fechas)
             {
                 BaseDatos.Ejecutar("INSERT INTO reserva_repeticion (id_reserva, fecha, hora_inicio, hora_fin) VALUES (@p0, @p1, '09:00', '10:30')", id, fecha);
@@ -47,7 +54,7 @@ namespace GRSalas.Tests.Web
         public void Dispose()
         {
             BaseDatos.Ejecutar("DELETE FROM reserva WHERE asunto LIKE @p0", "% " + marca);
-            BaseDatos.Ejecutar("DELETE FROM tipo_recurso WHERE desc_tipo_recurso = @p0", "Recurso " + marca);
+            BaseDatos.Ejecutar("DELETE FROM sala_tipo_recurso WHERE id_sala = @p0; DELETE FROM tipo_recurso WHERE desc_tipo_recurso = @p1", sala, "Recurso " + marca);
             BaseDatos.Ejecutar("DELETE FROM sala WHERE desc_sala = @p0", "Sala " + marca);
             BaseDatos.Ejecutar("DELETE FROM edificio WHERE desc_edificio = @p0", "Edificio " + marca);
             nav.Dispose();
@@ -57,10 +64,13 @@ namespace GRSalas.Tests.Web
 
         #region Página
 
-        /// <summary>Fila de la rejilla con ese asunto (null si no se ve).</summary>
-        private string Fila(string rejilla, string asunto) =>
+        /// <summary>Filas de la rejilla con ese asunto.</summary>
+        private List<string> Filas(string rejilla, string asunto) =>
             Regex.Matches(nav.Html, "<tr[^>]*>.*?</tr>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Value)
-                .FirstOrDefault(f => f.Contains("$" + rejilla + "$") && f.Contains("value=\"" + asunto + "\""));
+                .Where(f => f.Contains("$" + rejilla + "$") && f.Contains("value=\"" + asunto + "\"")).ToList();
+
+        /// <summary>Fila de la rejilla con ese asunto (null si no se ve).</summary>
+        private string Fila(string rejilla, string asunto) => Filas(rejilla, asunto).FirstOrDefault();
 
         private Dictionary<string, string> Marcar(string rejilla, string asunto) =>
             new Dictionary<string, string> { [Regex.Match(Fila(rejilla, asunto), "name=\"([^\"]*chkSeleccionar)\"").Groups[1].Value] = "on" };
@@ -199,6 +209,46 @@ namespace GRSalas.Tests.Web
             nav.Get("Default.aspx");
             Pulsar("btnNuevo", "Nueva reserva");
             Assert.Equal("/Reserva.aspx", nav.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void ReservarUnaSerieConUnRecursoYCancelarUnaRepeticion()
+        {
+            object tipo = BaseDatos.Escalar("INSERT INTO tipo_recurso (desc_tipo_recurso) VALUES (@p0) RETURNING id_tipo_recurso", "Recurso " + marca);
+            BaseDatos.Ejecutar("INSERT INTO sala_tipo_recurso VALUES (@p0, @p1)", Sala(), tipo);
+            string asunto = "Nueva " + marca;
+            nav.IniciarSesion();
+            Pulsar("btnNuevo", "Nueva reserva");
+            foreach (var (lista, valor) in new[] { ("cboPais", (object)1), ("cboEdificio", edificio), ("cboSala", sala) })
+            {
+                nav.Post(new Dictionary<string, string> { ["__EVENTTARGET"] = Navegador.Contenido + lista, [Navegador.Contenido + lista] = valor.ToString() });
+            }
+
+            string recurso = Regex.Match(nav.Html, "name=\"([^\"]*cblTiposRecurso\\$\\d+)\" value=\"" + tipo + "\"").Groups[1].Value;
+            var ficha = new Dictionary<string, string> { [recurso] = tipo.ToString(), [Navegador.Contenido + "ToolbarEdicion$btnGuardar"] = "Guardar" };
+            foreach (var (campo, valor) in new[] { ("txtFecha", "2030-01-07"), ("txtHoraInicio", "10:00"), ("txtHoraFin", "09:30"), ("txtAsunto", asunto), ("txtRepeticiones", "2") })
+            {
+                ficha[Navegador.Contenido + campo + "$txt"] = valor;
+            }
+
+            nav.Post(ficha);
+            Assert.Contains("La hora de inicio debe ser anterior a la hora de fin.", nav.Texto);
+            ficha[Navegador.Contenido + "txtHoraFin$txt"] = "11:00";
+            nav.Post(ficha);
+            Assert.Equal("/Default.aspx", nav.Url.AbsolutePath);
+            Assert.Contains("Reserva guardada.", nav.Texto);
+            foreach (string rejilla in new[] { "grdMisReservas", "grdMisSalas", "grdMisRecursos" })
+            {
+                Assert.Equal(2, Filas(rejilla, asunto).Count);
+            }
+
+            nav.Evento("filaSeleccionadaMisReservas", Indice(asunto));
+            Pulsar("btnAceptar", "Aceptar");
+            Assert.Contains("value=\"07/01/2030\"", nav.Html);
+            Pulsar("ToolbarEdicion$BotonEliminar", "Eliminar");
+            Assert.Contains("Reserva cancelada.", nav.Texto);
+            Assert.Contains("value=\"Cancelado\"", Filas("grdMisReservas", asunto)[0]);
+            Assert.Contains("value=\"Pendiente\"", Filas("grdMisReservas", asunto)[1]);
         }
 
         [Fact]
