@@ -105,6 +105,32 @@ namespace GRSalas.Tests.BC
         }
 
         [Fact]
+        public void SalaGuardarSustituyeSusRecursosYBorrarEliminaOSinoDaDeBaja()
+        {
+            int edificio = Datos.Edificio(Datos.Pais()).ID_EDIFICIO;
+            int[] tipos = { Datos.TipoRecurso(Datos.Unico("A")).ID_TIPO_RECURSO, Datos.TipoRecurso(Datos.Unico("B")).ID_TIPO_RECURSO };
+            SALA sala = new SALA { DESC_SALA = " " };
+            string mensaje = Assert.Throws<BusinessException>(() => sala.Guardar()).Message;
+            Assert.Contains("nombre", mensaje);
+            Assert.Contains("edificio", mensaje);
+
+            sala = new SALA { DESC_SALA = "Sala", ID_EDIFICIO = edificio, TIPO_SALA = "E", TIPOS_RECURSO = { tipos[0] } };
+            sala.Guardar();
+            sala.TIPOS_RECURSO = new System.Collections.Generic.List<int> { tipos[1] };
+            sala.Guardar();
+            SALA leida = new SALA(sala.ID_SALA);
+            Assert.Equal("E", leida.TIPO_SALA);
+            Assert.Equal(new[] { tipos[1] }, leida.TIPOS_RECURSO);
+
+            int reservada = Datos.Sala(edificio, "Reservada");
+            BaseDatos.Ejecutar("INSERT INTO reserva (id_sala, email_usuario) VALUES (@p0, 'x@x.com')", reservada);
+            sala.Borrar();
+            Assert.Null(new SALA(sala.ID_SALA).DESC_SALA);
+            new SALA(reservada).Borrar();
+            Assert.True(new SALA(reservada).BAJA);
+        }
+
+        [Fact]
         public void ListarPaisesConSalasDaLosPaisesConSalas()
         {
             int conSalas = Datos.Pais();

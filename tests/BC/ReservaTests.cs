@@ -52,6 +52,37 @@ namespace GRSalas.Tests.BC
         }
 
         [Fact]
+        public void GuardarUnaSerieSemanalYCambiarUnaRepeticionOTodas()
+        {
+            int sala = Datos.Sala(Datos.Edificio(Datos.Pais()).ID_EDIFICIO, "Sala");
+            TIPO_RECURSO tipo = Datos.TipoRecurso(Datos.Unico("Pizarra"));
+            RESERVA reserva = new RESERVA { ID_SALA = sala, EMAIL_USUARIO = "x@x.com", REPETICIONES = 0, TIPOS_RECURSO = { tipo.ID_TIPO_RECURSO } };
+            var repeticion = new RESERVA_REPETICION { FECHA = new DateTime(2030, 3, 4), HORA_INICIO = new TimeSpan(11, 0, 0), HORA_FIN = new TimeSpan(10, 0, 0) };
+            string mensaje = Assert.Throws<Ralsara.ExceptionManagement.BusinessException>(() => reserva.Guardar(repeticion)).Message;
+            Assert.Contains("hora de inicio", mensaje);
+            Assert.Contains("repetición", mensaje);
+
+            reserva.REPETICIONES = 3;
+            repeticion.HORA_FIN = new TimeSpan(12, 0, 0);
+            reserva.Guardar(repeticion);
+            var repeticiones = new RESERVA(reserva.ID_RESERVA).ListarRepeticiones();
+            Assert.Equal(new[] { 4, 11, 18 }, repeticiones.Select(r => r.FECHA.Day));
+            Assert.All(repeticiones, r => Assert.Equal("P", r.ESTADO));
+            Assert.All(repeticiones, r => Assert.NotNull(reserva.ObtenerRepeticionTipoRecurso(r.ID_REPETICION, tipo.ID_TIPO_RECURSO)));
+
+            RESERVA_REPETICION segunda = repeticiones[1];
+            segunda.FECHA = new DateTime(2030, 3, 12);
+            segunda.HORA_INICIO = new TimeSpan(8, 0, 0);
+            reserva.Guardar(segunda);
+            Assert.Equal(new[] { "04 11:00", "12 08:00", "18 11:00" }, reserva.ListarRepeticiones().Select(r => r.FECHA.ToString("dd ") + r.HORA_INICIO.ToString(@"hh\:mm")));
+
+            reserva.ASUNTO = "Serie";
+            reserva.Guardar(new RESERVA_REPETICION { FECHA = new DateTime(2031, 1, 1), HORA_INICIO = new TimeSpan(16, 0, 0), HORA_FIN = new TimeSpan(17, 0, 0) });
+            Assert.Equal(new[] { "04 16:00", "12 16:00", "18 16:00" }, reserva.ListarRepeticiones().Select(r => r.FECHA.ToString("dd ") + r.HORA_INICIO.ToString(@"hh\:mm")));
+            Assert.Equal("Serie", new RESERVA(reserva.ID_RESERVA).ASUNTO);
+        }
+
+        [Fact]
         public void PeticionDeRecursoSoloDeSuReserva()
         {
             string responsable = Datos.Unico("responsable") + "@x.com";
