@@ -78,7 +78,7 @@ public class Reserva : PageBase
 
                 //Sin repetición elegida, la primera; si hay más, con ID_REPETICION 0 los cambios van a toda la serie
                 List<RESERVA_REPETICION> repeticiones = obj.ListarRepeticiones();
-                objRepeticion = iIdRepeticion != 0 ? obj.ObtenerRepeticion(iIdRepeticion) : repeticiones.First();
+                objRepeticion = iIdRepeticion != 0 ? repeticiones.First(r => r.ID_REPETICION == iIdRepeticion) : repeticiones.First();
                 if (iIdRepeticion == 0 && repeticiones.Count > 1)
                     objRepeticion.ID_REPETICION = 0;
             }
@@ -354,10 +354,10 @@ public class Reserva : PageBase
         }
         else
         {
-            foreach (RESERVA_REPETICION repeticion in obj.ListarRepeticiones())
+            List<RESERVA_REPETICION> repeticiones = objRepeticion.ID_REPETICION == 0 ? obj.ListarRepeticiones() : new List<RESERVA_REPETICION> { objRepeticion };
+            foreach (RESERVA_REPETICION repeticion in repeticiones)
             {
-                if (objRepeticion.ID_REPETICION == 0 || repeticion.ID_REPETICION == objRepeticion.ID_REPETICION)
-                    obj.CancelaReserva(repeticion);
+                obj.CancelaReserva(repeticion);
             }
             SetSessionObject("MENSAJE_RESERVA", rmGlobal("ReservaCancelada"));
             Response.Redirect("Default.aspx", true);
