@@ -37,6 +37,7 @@ command -v mono >/dev/null || faltan="$faltan mono-complete"
 command -v fastcgi-mono-server4 >/dev/null || faltan="$faltan mono-fastcgi-server4"
 command -v nginx >/dev/null || faltan="$faltan nginx-light"
 /usr/bin/python3 -c "import aiosmtpd" 2>/dev/null || faltan="$faltan python3-aiosmtpd"
+[ -f /usr/share/javascript/jquery/jquery.min.js ] || faltan="$faltan libjs-jquery"
 if [ -n "$faltan" ]; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y $faltan
@@ -69,6 +70,9 @@ http {
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
             fastcgi_param PATH_INFO "";
         }
+        # jQuery de Debian (libjs-jquery) y el sustituto de SimpleModal de stubs/, que carga Sala.aspx.
+        location /javascript/ { alias /usr/share/javascript/; }
+        location = /Includes/jquery.simplemodal.js { alias $RAIZ/stubs/jquery.simplemodal.js; }
         location ~ \.(cs|config|master|ascx|asax|resx|csproj|pdb|dll|txt|xml)\$ { return 404; }
     }
 }

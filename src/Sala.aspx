@@ -11,8 +11,20 @@
         <tr><td>Tipo</td><td><asp:DropDownList ID="cboTipoSala" runat="server" /></td></tr>
         <tr><td>Vídeo</td><td><asp:CheckBox ID="chkVideo" runat="server" /></td></tr>
         <tr><td>Audiovisual</td><td><asp:CheckBox ID="chkAudiovisual" runat="server" /></td></tr>
-        <tr><td>Responsable</td><td><uc:RalsaraTexto ID="txtResponsable" runat="server" MaxLength="100" /></td></tr>
+        <tr><td>Responsable</td><td><uc:RalsaraTexto ID="txtResponsable" runat="server" MaxLength="100" />
+            <input type="button" value="..." title="Buscar persona" onclick="AbrirBuscarUsuario();" /></td></tr>
         <tr><td>Recursos</td><td><asp:CheckBoxList ID="cblTiposRecurso" runat="server" /></td></tr>
         <tr><td>Baja</td><td><asp:CheckBox ID="chkBaja" runat="server" /></td></tr>
     </table>
+    <script type="text/javascript" src="javascript/jquery/jquery.min.js"></script>
+    <script type="text/javascript" src="Includes/jquery.simplemodal.js"></script>
+    <script type="text/javascript">
+        // El buscador de personas se abre sobre la página; la persona elegida pasa a ser el responsable.
+        function AbrirBuscarUsuario() {
+            $.modal('<iframe src="BuscarUsuarioGesusu.aspx" style="width:100%;height:100%;border:0"></iframe>');
+        }
+        function ActualizaUsuario(nombre, email) {
+            document.getElementById('<%= txtResponsable.ClientID %>_txt').value = email;
+        }
+    </script>
 </asp:Content>
