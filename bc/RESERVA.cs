@@ -65,17 +65,18 @@ namespace RALVAVEX.GRSalas.BC
             if (ID_RESERVA == 0 && !(REPETICIONES >= 1)) errores.Add("Debe haber al menos una repetición.");
             BaseDatos.Comprobar(errores);
 
+            int idReserva = ID_RESERVA;
             using (NpgsqlConnection conexion = BaseDatos.Abrir())
             using (NpgsqlTransaction transaccion = conexion.BeginTransaction())
             {
                 if (ID_RESERVA == 0)
                 {
-                    ID_RESERVA = (int)BaseDatos.Escalar(conexion, "INSERT INTO reserva (id_sala, email_usuario, asunto, repeticiones) " +
+                    idReserva = (int)BaseDatos.Escalar(conexion, "INSERT INTO reserva (id_sala, email_usuario, asunto, repeticiones) " +
                         "VALUES (@p0, @p1, @p2, @p3) RETURNING id_reserva", ID_SALA, EMAIL_USUARIO, ASUNTO, REPETICIONES);
                     for (int i = 0; i < REPETICIONES; i++)
                     {
                         object idRepeticion = BaseDatos.Escalar(conexion, "INSERT INTO reserva_repeticion (id_reserva, fecha, hora_inicio, hora_fin) " +
-                            "VALUES (@p0, @p1, @p2::time, @p3::time) RETURNING id_repeticion", ID_RESERVA, repeticion.FECHA.AddDays(7 * i),
+                            "VALUES (@p0, @p1, @p2::time, @p3::time) RETURNING id_repeticion", idReserva, repeticion.FECHA.AddDays(7 * i),
                             repeticion.HORA_INICIO, repeticion.HORA_FIN);
                         foreach (int idTipoRecurso in TIPOS_RECURSO)
                         {
@@ -92,6 +93,7 @@ namespace RALVAVEX.GRSalas.BC
                         repeticion.FECHA, repeticion.HORA_INICIO, repeticion.HORA_FIN, repeticion.ID_REPETICION, ID_RESERVA);
                 }
                 transaccion.Commit();
+                ID_RESERVA = idReserva;
             }
         }
 

@@ -68,12 +68,13 @@ namespace RALVAVEX.GRSalas.BC
             BaseDatos.Comprobar(errores);
 
             object[] valores = { DESC_SALA.Trim(), ID_EDIFICIO, TIPO_SALA, BAJA, VIDEO, AUDIOVISUAL, EMAIL_RESPONSABLE, ID_SALA };
+            int idSala = ID_SALA;
             using (NpgsqlConnection conexion = BaseDatos.Abrir())
             using (NpgsqlTransaction transaccion = conexion.BeginTransaction())
             {
                 if (ID_SALA == 0)
                 {
-                    ID_SALA = (int)BaseDatos.Escalar(conexion, "INSERT INTO sala (desc_sala, id_edificio, tipo_sala, baja, video, audiovisual, " +
+                    idSala = (int)BaseDatos.Escalar(conexion, "INSERT INTO sala (desc_sala, id_edificio, tipo_sala, baja, video, audiovisual, " +
                         "email_responsable) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6) RETURNING id_sala", valores);
                 }
                 else
@@ -81,12 +82,13 @@ namespace RALVAVEX.GRSalas.BC
                     BaseDatos.Ejecutar(conexion, "UPDATE sala SET desc_sala = @p0, id_edificio = @p1, tipo_sala = @p2, baja = @p3, video = @p4, " +
                         "audiovisual = @p5, email_responsable = @p6 WHERE id_sala = @p7", valores);
                 }
-                BaseDatos.Ejecutar(conexion, "DELETE FROM sala_tipo_recurso WHERE id_sala = @p0", ID_SALA);
+                BaseDatos.Ejecutar(conexion, "DELETE FROM sala_tipo_recurso WHERE id_sala = @p0", idSala);
                 foreach (int idTipoRecurso in TIPOS_RECURSO)
                 {
-                    BaseDatos.Ejecutar(conexion, "INSERT INTO sala_tipo_recurso (id_sala, id_tipo_recurso) VALUES (@p0, @p1)", ID_SALA, idTipoRecurso);
+                    BaseDatos.Ejecutar(conexion, "INSERT INTO sala_tipo_recurso (id_sala, id_tipo_recurso) VALUES (@p0, @p1)", idSala, idTipoRecurso);
                 }
                 transaccion.Commit();
+                ID_SALA = idSala;
             }
         }
 

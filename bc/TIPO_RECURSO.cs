@@ -60,12 +60,13 @@ namespace RALVAVEX.GRSalas.BC
             if (string.IsNullOrWhiteSpace(DESC_TIPO_RECURSO)) errores.Add("La descripción del tipo de recurso es obligatoria.");
             BaseDatos.Comprobar(errores);
 
+            int idTipoRecurso = ID_TIPO_RECURSO;
             using (NpgsqlConnection conexion = BaseDatos.Abrir())
             using (NpgsqlTransaction transaccion = conexion.BeginTransaction())
             {
                 if (ID_TIPO_RECURSO == 0)
                 {
-                    ID_TIPO_RECURSO = (int)BaseDatos.Escalar(conexion, "INSERT INTO tipo_recurso (desc_tipo_recurso, baja) " +
+                    idTipoRecurso = (int)BaseDatos.Escalar(conexion, "INSERT INTO tipo_recurso (desc_tipo_recurso, baja) " +
                         "VALUES (@p0, @p1) RETURNING id_tipo_recurso", DESC_TIPO_RECURSO.Trim(), BAJA);
                 }
                 else
@@ -73,17 +74,18 @@ namespace RALVAVEX.GRSalas.BC
                     BaseDatos.Ejecutar(conexion, "UPDATE tipo_recurso SET desc_tipo_recurso = @p0, baja = @p1 WHERE id_tipo_recurso = @p2",
                         DESC_TIPO_RECURSO.Trim(), BAJA, ID_TIPO_RECURSO);
                 }
-                BaseDatos.Ejecutar(conexion, "DELETE FROM tipo_recurso_idioma WHERE id_tipo_recurso = @p0", ID_TIPO_RECURSO);
+                BaseDatos.Ejecutar(conexion, "DELETE FROM tipo_recurso_idioma WHERE id_tipo_recurso = @p0", idTipoRecurso);
                 foreach (TIPO_RECURSO_IDIOMA descripcion in TIPO_RECURSO_IDIOMA)
                 {
-                    descripcion.ID_TIPO_RECURSO = ID_TIPO_RECURSO;
+                    descripcion.ID_TIPO_RECURSO = idTipoRecurso;
                     if (!string.IsNullOrWhiteSpace(descripcion.DESC_TIPO_RECURSO))
                     {
                         BaseDatos.Ejecutar(conexion, "INSERT INTO tipo_recurso_idioma (id_tipo_recurso, id_idioma, desc_tipo_recurso) " +
-                            "VALUES (@p0, @p1, @p2)", ID_TIPO_RECURSO, descripcion.ID_IDIOMA, descripcion.DESC_TIPO_RECURSO.Trim());
+                            "VALUES (@p0, @p1, @p2)", idTipoRecurso, descripcion.ID_IDIOMA, descripcion.DESC_TIPO_RECURSO.Trim());
                     }
                 }
                 transaccion.Commit();
+                ID_TIPO_RECURSO = idTipoRecurso;
             }
         }
 

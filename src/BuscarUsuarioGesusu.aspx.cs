@@ -11,15 +11,16 @@ using RALVAVEX.GRSalas.BC;
 using System.Text;
 using System.IO;
 using RALVAVEX.GRSalas.BC.WSRalvavexBuscador;
+using System.Linq.Dynamic.Core;
 
 public partial class BuscarUsuarioGesusu : PageBase
 {
     #region Eventos de la pagina
     protected void Page_PreInit(Object sender, EventArgs e)
     {
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0
-            || Request.UserAgent.IndexOf("Unknown") > 0
-            || Request.UserAgent.IndexOf("Chrome") > 0)
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0
+            || Request.UserAgent?.IndexOf("Unknown") > 0
+            || Request.UserAgent?.IndexOf("Chrome") > 0)
         {
             Request.Browser.Adapters.Clear();
         }
@@ -147,6 +148,7 @@ public partial class BuscarUsuarioGesusu : PageBase
                             }
                         }
 
+                        ret = ret?.AsQueryable().OrderBy(OrdenadoPor).ToArray();
                         this.Session["ListadoUsuario"] = ret;
 
                         if (grdBuscar.PageCount > 0)
@@ -159,7 +161,7 @@ public partial class BuscarUsuarioGesusu : PageBase
                         grdBuscar.DataBind();
 
                         lblNumRegistros.Text = string.Empty;
-                        if (ret.Count() > 0)
+                        if (ret != null && ret.Count() > 0)
                         {
                             lblNumRegistros.Text = Resources.Resource.ResultadoBusqueda + " [" + ret.Count().ToString() + "  " + Resources.Resource.Registros + "]";
                         }
@@ -168,7 +170,7 @@ public partial class BuscarUsuarioGesusu : PageBase
                     else
                     {
                         // si no tenemos ningun valor en la busqueda del buscador retornamos la busqueda a la forma tradicional
-                        var tmp = USUARIO.ListarParaBusquedas();
+                        var tmp = USUARIO.ListarParaBusquedas().AsQueryable().OrderBy(OrdenadoPor).ToList();
 
                         this.Session["ListadoUsuario"] = tmp;
 
@@ -177,9 +179,9 @@ public partial class BuscarUsuarioGesusu : PageBase
                         grdBuscar.DataBind();
 
                         lblNumRegistros.Text = string.Empty;
-                        if (grdBuscar.Rows.Count > 0)
+                        if (tmp.Count > 0)
                         {
-                            lblNumRegistros.Text = Resources.Resource.ResultadoBusqueda + " [" + grdBuscar.Rows.Count.ToString() + "  " + Resources.Resource.Registros + "]";
+                            lblNumRegistros.Text = Resources.Resource.ResultadoBusqueda + " [" + tmp.Count.ToString() + "  " + Resources.Resource.Registros + "]";
                         }
                     }
 
@@ -198,7 +200,7 @@ public partial class BuscarUsuarioGesusu : PageBase
                            select R
                           ).OrderBy(R => R.NOMBRE);
 
-                var res2 = res.ToList();
+                var res2 = res.AsQueryable().OrderBy(OrdenadoPor).ToList();
 
                 grdBuscar.DataSource = res2;
                 grdBuscar.DataBind();
@@ -246,7 +248,7 @@ public partial class BuscarUsuarioGesusu : PageBase
     /// <param name="e">Parámetros adicionales</param>
     protected void Buscar_Click(object sender, EventArgs e)
     {
-        BuscarDatos("Descripcion");
+        BuscarDatos("nombre");
     }
 
 
@@ -321,6 +323,7 @@ public partial class BuscarUsuarioGesusu : PageBase
         }
 
         string OrdenadoPor = ((LinkButton)sender).CommandName.ToString() + sOrdenDir;
+        SetSessionObject("OrdenadoPorAnterior", sCampoOrden);
 
         BuscarDatos(OrdenadoPor);
     }

@@ -25,7 +25,7 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0 || Request.UserAgent.IndexOf("Unknown") > 0 || Request.UserAgent.IndexOf("Chrome") > 0) Request.Browser.Adapters.Clear();
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0 || Request.UserAgent?.IndexOf("Unknown") > 0 || Request.UserAgent?.IndexOf("Chrome") > 0) Request.Browser.Adapters.Clear();
         if (Request.Params["TipoBusqueda"] != null)
         {
             if (Request.Params["TipoBusqueda"].ToString() == "lista")
@@ -376,8 +376,11 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
 
                 columnaOrdenacion = columnaOrdenacion + " " + sortDirec;
 
-                grdBuscar.PageIndex = filtroEdificio.PageIndex;
                 BuscarDatos(columnaOrdenacion);
+                SetSessionObject("IsAscending", sortDirec);
+                SetSessionObject("OrdenadoPorAnterior", filtroEdificio.OrderColumn);
+                grdBuscar.PageIndex = filtroEdificio.PageIndex;
+                grdBuscar.DataBind();
 
                 SetSessionObject("FiltroAnterior", null);
             }
@@ -503,7 +506,7 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
                     {
                         RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais[] pais = (RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais[])(base.GetSessionObject("PAISES_SESION"));
 
-                        string pais_descripcion = pais.Where(r => r.ID_PAIS == int.Parse(idPais)).FirstOrDefault().DESC_PAIS;
+                        string pais_descripcion = pais?.Where(r => r.ID_PAIS == int.Parse(idPais)).FirstOrDefault()?.DESC_PAIS;
 
                         ((TextBox)e.Row.FindControl("txtDescPais")).Text = "[" + idPais + "]  " + pais_descripcion;
                     }

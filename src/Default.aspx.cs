@@ -39,6 +39,10 @@ public partial class _Default : PageBase
             if (Request.Form["correo"] != null && Request.Form["passwd"] != null)
             {
                 ValidarUsuario(Request.Form["correo"].ToString(), Request.Form["passwd"].ToString());
+                if (GetSessionObject("USUARIO_SESION") == null)
+                {
+                    Response.Redirect("Login.aspx?error=Usuario no autorizado");
+                }
                 GetCookies(false);
 
                 if (!string.IsNullOrEmpty(Request.Form["Idioma"]) && Session["IDIOMA"]==null)
@@ -57,7 +61,7 @@ public partial class _Default : PageBase
                     Session.Add("IDIOMA", ConfigurationManager.AppSettings["IdiomaPorDefecto"].ToString());
                     SetCookies();                   
                 }
-                Resource.Culture = new CultureInfo(Session["IDIOMA"].ToString());           
+                System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(Session["IDIOMA"].ToString());           
             }
             else
             {

@@ -104,7 +104,7 @@ namespace RALVAVEX.GRSalas.BC.WSRalvavexBuscador
                     APELLIDO1 = (string)p.Attribute("apellido1"),
                     APELLIDO2 = (string)p.Attribute("apellido2"),
                     EMAIL = (string)p.Attribute("email"),
-                    PERSONA_PUESTO = ((string)p.Attribute("empresas")).Split(' ')
+                    PERSONA_PUESTO = ((string)p.Attribute("empresas")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
                         .Select(e => new WsPersonaPuesto { ID_EMPRESA = int.Parse(e) }).ToArray()
                 })
                 .Where(p => string.IsNullOrEmpty(idEmpresa) || p.PERSONA_PUESTO.Any(x => x.ID_EMPRESA.ToString() == idEmpresa))

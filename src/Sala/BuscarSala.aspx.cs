@@ -20,7 +20,7 @@ public partial class BuscarSala : PageBase, System.Web.SessionState.IRequiresSes
     {
         //Eliminamos los adaptadores para evitar incompatibilidades con el Framework4.0, que muestran 
         //la página sin aplicar CSS en algunos exploradores
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0 || Request.UserAgent.IndexOf("Unknown") > 0 || Request.UserAgent.IndexOf("Chrome") > 0)
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0 || Request.UserAgent?.IndexOf("Unknown") > 0 || Request.UserAgent?.IndexOf("Chrome") > 0)
         {
             Request.Browser.Adapters.Clear();
         }
@@ -514,9 +514,11 @@ public partial class BuscarSala : PageBase, System.Web.SessionState.IRequiresSes
                     OrdenadoPorSentido = filtro.OrderDirection;
                 OrdenadoPor = OrdenadoPor + " " + OrdenadoPorSentido;
 
-                grdBuscar.PageIndex = filtro.PageIndex;
-
                 BuscarDatos(OrdenadoPor);
+                this.SetSessionObject("IsAscending", OrdenadoPorSentido);
+                this.SetSessionObject("OrdenadoPorAnterior", filtro.OrderColumn);
+                grdBuscar.PageIndex = filtro.PageIndex;
+                grdBuscar.DataBind();
                 this.SetSessionObject("FiltroAnterior", null);
             }
         }
@@ -684,7 +686,7 @@ public partial class BuscarSala : PageBase, System.Web.SessionState.IRequiresSes
                         if (idPais != string.Empty)
                         {
                             WSRalvavexBuscador.WsPais[] paises = (WSRalvavexBuscador.WsPais[])this.GetSessionObject("PAISES_SESION");
-                            string pais = paises.Where(r => r.ID_PAIS == int.Parse(idPais)).FirstOrDefault().DESC_PAIS;
+                            string pais = paises?.Where(r => r.ID_PAIS == int.Parse(idPais)).FirstOrDefault()?.DESC_PAIS;
                             ((TextBox)e.Row.FindControl("txtDescPais")).Text = "[" + idPais + "]  " + pais;
                         }
                         //Tipo Sala

@@ -33,9 +33,9 @@ public class Sala : PageBase
     /// <param name="e"></param>
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0 ||
-            Request.UserAgent.IndexOf("Unknown") > 0 ||
-            Request.UserAgent.IndexOf("Chrome") > 0)
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0 ||
+            Request.UserAgent?.IndexOf("Unknown") > 0 ||
+            Request.UserAgent?.IndexOf("Chrome") > 0)
         {
             Request.Browser.Adapters.Clear();
         }

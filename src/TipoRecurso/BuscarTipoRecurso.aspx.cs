@@ -20,9 +20,9 @@ public partial class BuscarTipoRecurso : PageBase
     #region Eventos de la pagina
     protected void Page_PreInit(Object sender, EventArgs e)
     {
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0
-            || Request.UserAgent.IndexOf("Unknown") > 0
-            || Request.UserAgent.IndexOf("Chrome") > 0)
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0
+            || Request.UserAgent?.IndexOf("Unknown") > 0
+            || Request.UserAgent?.IndexOf("Chrome") > 0)
         {
             Request.Browser.Adapters.Clear();
         }
@@ -344,8 +344,11 @@ public partial class BuscarTipoRecurso : PageBase
 
                 string OrdenadoPor = OrderColum + " " + OrderDirection;
 
-                grdBuscar.PageIndex = filtro.PageIndex;
                 BuscarDatos(OrdenadoPor);
+                SetSessionObject("IsAscending", OrderDirection);
+                SetSessionObject("OrdenadoPorAnterior", filtro.OrderColumn);
+                grdBuscar.PageIndex = filtro.PageIndex;
+                grdBuscar.DataBind();
                 SetSessionObject("FiltroAnterior", null);
             }
         }

@@ -62,8 +62,8 @@ public class Error : PageBase
 
                 if (excError.InnerException != null)
                 {
-                    source = excError.InnerException.Source.ToString();
-                    targetSite = excError.InnerException.TargetSite.ToString();
+                    source = Convert.ToString(excError.InnerException.Source);
+                    targetSite = Convert.ToString(excError.InnerException.TargetSite);
                 }
                 else
                 {

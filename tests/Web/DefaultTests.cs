@@ -111,13 +111,15 @@ namespace GRSalas.Tests.Web
         }
 
         [Fact]
-        public void ContrasenaIncorrectaVuelveAlLoginConElMotivoAunqueHayaSesion()
+        public void ContrasenaIncorrectaOUsuarioSinAltaVuelvenAlLoginConElMotivo()
         {
             nav.IniciarSesion();
             nav.IniciarSesion(passwd: "mala");
 
             Assert.Contains("Usuario o contraseña incorrectos", nav.Texto);
             Assert.Contains("name=\"passwd\"", nav.Html);
+            nav.IniciarSesion("nadie@ralvavex.com", "nadie");
+            Assert.Contains("Usuario no autorizado", nav.Texto);
         }
 
         [Fact]
@@ -268,10 +270,12 @@ namespace GRSalas.Tests.Web
             long antes = File.Exists(log) ? new FileInfo(log).Length : 0;
             string[] enviados = Directory.Exists(correos) ? Directory.GetFiles(correos, "*", SearchOption.AllDirectories) : new string[0];
 
-            nav.IniciarSesion("nadie@ralvavex.com", "nadie");
+            nav.IniciarSesion();
+            nav.Get("BuscarEdificio.aspx");
+            nav.Evento("filaSeleccionada", "x");
 
             Assert.Equal("/Error.aspx", nav.Url.AbsolutePath);
-            Assert.Contains("NullReferenceException", nav.Texto);
+            Assert.Contains("FormatException", nav.Texto);
             using (FileStream fichero = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 fichero.Seek(antes, SeekOrigin.Begin);

@@ -58,6 +58,7 @@ namespace GRSalas.Tests.Web
             Edificio("Otro país", pais: 1);
             Edificio("Otra zona", zona: 1);
             Edificio("De baja", baja: true);
+            Edificio("A", pais: 99);
 
             Buscar(pais: "2", zona: "2");
             Assert.Contains("Resultado de la búsqueda [11  registros]", nav.Texto);
@@ -73,6 +74,8 @@ namespace GRSalas.Tests.Web
 
             Buscar(baja: true);
             Assert.Equal(new[] { "De baja " + marca }, Nombres());
+            Buscar();
+            Assert.Contains("value=\"[99]  \"", nav.Texto);
         }
 
         [Fact]

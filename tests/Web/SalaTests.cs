@@ -59,7 +59,10 @@ namespace GRSalas.Tests.Web
         {
             edificio = Edificio("E1");
             string a = Sala("A"), b = Sala("B", "F"), c = Sala("C", "E", e: Edificio("E2", 2));
+            Sala("D", e: Edificio("E3", 99));
             Abrir();
+            Buscar();
+            Assert.Contains("[99]  ", Columna("txtDescPais"));
 
             Pulsar("cboPais", "2");
             Assert.Contains(">E2 " + marca + "</option>", nav.Texto);
@@ -125,6 +128,13 @@ namespace GRSalas.Tests.Web
             Assert.Equal(salas.Take(10), Buscar());
             nav.Enlace("2", "grdBuscar");
             Assert.Equal(salas.Skip(10), Columna());
+
+            nav.Enlace("Nombre");
+            nav.Enlace("Nombre");
+            nav.Evento("filaSeleccionada", "0");
+            nav.Get("BuscarSala.aspx?existeFiltro=true");
+            Assert.Equal(salas.Take(1), Columna());
+            Assert.Contains("class=\"desc\"", nav.Html);
         }
 
         [Fact]

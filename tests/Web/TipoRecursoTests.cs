@@ -72,7 +72,7 @@ namespace GRSalas.Tests.Web
             nav.Evento("filaSeleccionada", "0");
             Pulsar("Edicion$btnSalir");
             Assert.Equal(marca, nav.Campos()[C + "txtDescripcion"]);
-            Assert.Equal("Type 10 " + marca, Filas()[0]);
+            Assert.Equal(new[] { "Type 00 " + marca }, Filas());
 
             Buscar(marca, true);
             Assert.Equal(new[] { "Type baja " + marca }, Filas());

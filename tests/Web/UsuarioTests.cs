@@ -39,7 +39,7 @@ namespace GRSalas.Tests.Web
 
         public void Dispose()
         {
-            BaseDatos.Ejecutar("DELETE FROM usuario WHERE nombre LIKE @p0", "%" + marca);
+            BaseDatos.Ejecutar("DELETE FROM usuario WHERE nombre LIKE @p0 OR email = 'gesusu@ralvavex.com'", "%" + marca);
             nav.Dispose();
         }
 
@@ -66,6 +66,8 @@ namespace GRSalas.Tests.Web
             Assert.Contains("value=\"A00\"", nav.Html);
             Boton("ToolbarEdicion$btnSalir", "Salir");
             Assert.Contains("value=\"n" + marca + "\"", nav.Html);
+            Assert.Contains(">A00 B" + marca + "<", nav.Html);
+            Assert.Contains("class=\"desc\"", nav.Html);
 
             Boton("ToolbarBusqueda$btnBuscar", "Buscar", Filtro("", false));
             Assert.Contains("[1  registros]", nav.Texto);
@@ -122,6 +124,9 @@ namespace GRSalas.Tests.Web
             Assert.Contains("luis.martin@ralvavex.com", nav.Html);
             Assert.Contains("marta.ruiz@ralvavex.com", nav.Html);
             Assert.DoesNotContain("jorge.diaz@ralvavex.com", nav.Html);
+            nav.Enlace("Nombre");
+            nav.Enlace("Nombre");
+            Assert.True(nav.Html.IndexOf("marta.ruiz@") < nav.Html.IndexOf("admin@"));
 
             Boton("ToolbarBusqueda$btnBuscar", "Buscar", new Dictionary<string, string> { [C + "txtNombre"] = "MAR", [C + "txtApellido1"] = "ruiz" });
             Assert.Contains("[1  registros]", nav.Texto);
@@ -133,7 +138,7 @@ namespace GRSalas.Tests.Web
         }
 
         [Fact]
-        public void BuscadorSinPersonaEnMaestrosMuestraLosAdministradores()
+        public void BuscadorSinPersonaOSinPuestosEnMaestros()
         {
             Alta("G" + marca, "A", "gesusu@ralvavex.com");
             nav.IniciarSesion("gesusu@ralvavex.com", "gesusu");
@@ -141,6 +146,12 @@ namespace GRSalas.Tests.Web
             Assert.Contains("value=\"G" + marca + " A B" + marca + "\"", nav.Html);
             Assert.Contains("admin@ralvavex.com", nav.Html);
             Assert.DoesNotContain("luis.martin@ralvavex.com", nav.Html);
+
+            BaseDatos.Ejecutar("UPDATE usuario SET nombre = 'Sin', apellido1 = 'Puesto', apellido2 = NULL WHERE email = 'gesusu@ralvavex.com'");
+            nav.IniciarSesion("gesusu@ralvavex.com", "gesusu");
+            nav.Get("/BuscarUsuarioGesusu.aspx");
+            Assert.Equal("/BuscarUsuarioGesusu.aspx", nav.Url.AbsolutePath);
+            Assert.DoesNotContain("@ralvavex.com", nav.Html);
         }
     }
 }

@@ -19,8 +19,8 @@ public partial class BuscarUsuario : PageBase
     protected void Page_PreInit(object sender, EventArgs e)
     {
         // Si es un dispositivo Apple usamos el adaptador estandard
-        if (Request.UserAgent.IndexOf("AppleWebKit") > 0 ||
-       Request.UserAgent.IndexOf("Unknown") > 0 || Request.UserAgent.IndexOf("Chrome") > 0)
+        if (Request.UserAgent?.IndexOf("AppleWebKit") > 0 ||
+       Request.UserAgent?.IndexOf("Unknown") > 0 || Request.UserAgent?.IndexOf("Chrome") > 0)
         {
             //Antes de empezar a añadir una clase hay que indica a .NET que no use ningún adaptador
             Request.Browser.Adapters.Clear();
@@ -332,10 +332,11 @@ public partial class BuscarUsuario : PageBase
                 }
                 campoOrden = campoOrden + " " + sentidoOrden;
 
-                grdBuscar.PageIndex = filtroAnterior.PageIndex;
-                
-
                 BuscarDatos(campoOrden);
+                SetSessionObject("IsAscending", sentidoOrden);
+                SetSessionObject("OrdenadoPorAnterior", filtroAnterior.OrderColumn);
+                grdBuscar.PageIndex = filtroAnterior.PageIndex;
+                grdBuscar.DataBind();
                 SetSessionObject("FiltroAnterior", null);
             }
         }
