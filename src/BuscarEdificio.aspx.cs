@@ -323,7 +323,7 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
 
             if (this.GetSessionObject("OrdenadoPorAnterior") != null)
             {
-                filtroEdificio.OrderColumn = ((System.Object)this.GetSessionObject("OrdenadoPorAnterior")).ToString();
+                filtroEdificio.OrderColumn = this.GetSessionObject("OrdenadoPorAnterior").ToString();
             }
             else
             {
@@ -332,7 +332,7 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
 
             if (this.GetSessionObject("IsAscending") != null)
             {
-                if (((System.Object)this.GetSessionObject("IsAscending")).ToString() == " asc")
+                if (this.GetSessionObject("IsAscending").ToString() == " asc")
                 { filtroEdificio.OrderDirection = " asc"; }
                 else
                 { filtroEdificio.OrderDirection = " desc"; }
@@ -394,7 +394,7 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
     public void OrdenarPor(object sender, EventArgs e)
     {
         string ascString = " asc";
-        if (base.GetSessionObject("IsAscending") != null) ascString = ((System.Object)this.GetSessionObject("IsAscending")).ToString();
+        if (base.GetSessionObject("IsAscending") != null) ascString = this.GetSessionObject("IsAscending").ToString();
         
         string columValor = "";
 
@@ -402,13 +402,13 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
         if (Request.Params["TipoBusqueda"] != null)
         {
             if (Request.Params["TipoBusqueda"].ToString() == "lista")
-                columValor = ((System.Object)this.GetSessionObject("OrdenadoPorAnteriorLista")).ToString();
+                columValor = this.GetSessionObject("OrdenadoPorAnteriorLista").ToString();
             else
-                columValor = ((System.Object)this.GetSessionObject("OrdenadoPorAnterior")).ToString();
+                columValor = this.GetSessionObject("OrdenadoPorAnterior").ToString();
         }
         else if (base.GetSessionObject("OrdenadoPorAnterior") != null)
         {
-            columValor = ((System.Object)this.GetSessionObject("OrdenadoPorAnterior")).ToString();
+            columValor = this.GetSessionObject("OrdenadoPorAnterior").ToString();
         }       
        
 
@@ -471,18 +471,17 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
             switch (e.Row.RowType)
             {
                 case DataControlRowType.Header:
-                    if (base.GetSessionObject("OrdenadoPorAnterior") != null && ((System.Object)base.GetSessionObject("OrdenadoPorAnterior")).ToString() != string.Empty)
+                    if (base.GetSessionObject("OrdenadoPorAnterior") != null && base.GetSessionObject("OrdenadoPorAnterior").ToString() != string.Empty)
                     {
                         for (int i = 0; i <= e.Row.Cells.Count - 1; i++)
                         {
 
-                            LinkButton lnkbtn = new LinkButton();
-                            lnkbtn = (LinkButton)e.Row.Cells[i].Controls[1];
+                            LinkButton lnkbtn = (LinkButton)e.Row.Cells[i].Controls[1];
                             string commandName = lnkbtn.CommandName;
 
-                            if (commandName.Contains(((System.Object)base.GetSessionObject("OrdenadoPorAnterior")).ToString()))
+                            if (commandName.Contains(base.GetSessionObject("OrdenadoPorAnterior").ToString()))
                             {
-                                if (((System.Object)base.GetSessionObject("IsAscending")).ToString().Trim().ToLower() == "asc")
+                                if (base.GetSessionObject("IsAscending").ToString().Trim().ToLower() == "asc")
                                 {
                                     e.Row.Cells[i].CssClass = "asc";
                                 }

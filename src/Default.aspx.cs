@@ -334,7 +334,7 @@ public partial class _Default : PageBase
                             var paises = (RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais[])GetSessionObject("PAISES_SESION");
                             if (paises != null && paises.Count() > 0)
                             {
-                                var pais = paises.Where<RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais>(r => r.ID_PAIS == Int32.Parse(idPais)).FirstOrDefault();
+                                var pais = paises.Where(r => r.ID_PAIS == Int32.Parse(idPais)).FirstOrDefault();
                                 if (pais != null)
                                 {
                                     ((Includes_Controles_RalsaraTexto)e.Row.FindControl("txtDescPais")).Text = pais.DESC_PAIS;
@@ -419,7 +419,7 @@ public partial class _Default : PageBase
             strOrdenado = GetSessionObject("OrdenadoPorAnterior").ToString();
         }
 
-        string nuevoOrdenado = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString();
+        string nuevoOrdenado = ((LinkButton)sender).CommandName.ToString();
 
         if (ascendente.StartsWith(" desc"))
         {
@@ -439,7 +439,7 @@ public partial class _Default : PageBase
 
         SetSessionObject("OrdenadoPorAnterior", nuevoOrdenado);
 
-        string ordenadoPor = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString() + ascendente;
+        string ordenadoPor = ((LinkButton)sender).CommandName.ToString() + ascendente;
 
         BuscarMisReservas(ordenadoPor);
     }
@@ -764,8 +764,7 @@ public partial class _Default : PageBase
                         for (int i = 0; i <= e.Row.Cells.Count - 1; i++)
                         {
                             Control control = e.Row.Cells[i].Controls[1];
-                            LinkButton linkButton = new LinkButton();
-                            if (control.GetType() == linkButton.GetType())
+                            if (control.GetType() == typeof(LinkButton))
                             {
                                 string strOr = ((LinkButton)control).CommandName;
                                 if (strOr.Contains(GetSessionObject("OrdenadoPorAnteriorSalas").ToString()))
@@ -825,7 +824,7 @@ public partial class _Default : PageBase
                             var paises = (RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais[])GetSessionObject("PAISES_SESION");
                             if (paises != null && paises.Count() > 0)
                             {
-                                var pais = paises.Where<RALVAVEX.GRSalas.BC.WSRalvavexBuscador.WsPais>(r => r.ID_PAIS == Int32.Parse(idPais)).FirstOrDefault();
+                                var pais = paises.Where(r => r.ID_PAIS == Int32.Parse(idPais)).FirstOrDefault();
                                 if (pais != null)
                                 {
                                     ((Includes_Controles_RalsaraTexto)e.Row.FindControl("txtDescPais")).Text = pais.DESC_PAIS;
@@ -880,7 +879,7 @@ public partial class _Default : PageBase
             strOrdenado = GetSessionObject("OrdenadoPorAnteriorSalas").ToString();
         }
 
-        string nuevoOrdenado = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString();
+        string nuevoOrdenado = ((LinkButton)sender).CommandName.ToString();
 
         if (ascendente.StartsWith(" desc"))
         {
@@ -898,7 +897,7 @@ public partial class _Default : PageBase
             SetSessionObject("IsAscendingSalas", ascendente);
         }
 
-        string ordenadoPor = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString() + ascendente;
+        string ordenadoPor = ((LinkButton)sender).CommandName.ToString() + ascendente;
         SetSessionObject("OrdenadoPorAnteriorSalas", nuevoOrdenado);
         this.BuscarMisSalasReservas(ordenadoPor);
     }
@@ -937,8 +936,7 @@ public partial class _Default : PageBase
                         for (int i = 0; i <= e.Row.Cells.Count - 1; i++)
                         {
                             Control control = e.Row.Cells[i].Controls[1];
-                            LinkButton linkButton = new LinkButton();
-                            if (control.GetType() == linkButton.GetType())
+                            if (control.GetType() == typeof(LinkButton))
                             {
                                 string strOr = ((LinkButton)control).CommandName;
                                 if (strOr.Contains(GetSessionObject("OrdenadoPorAnteriorRecursos").ToString()))
@@ -1025,7 +1023,7 @@ public partial class _Default : PageBase
             strOrdenado = GetSessionObject("OrdenadoPorAnteriorRecursos").ToString();
         }
 
-        string nuevoOrdenado = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString();
+        string nuevoOrdenado = ((LinkButton)sender).CommandName.ToString();
 
         if (ascendente.StartsWith(" desc"))
         {
@@ -1045,7 +1043,7 @@ public partial class _Default : PageBase
 
         SetSessionObject("OrdenadoPorAnteriorRecursos", nuevoOrdenado);
 
-        string ordenadoPor = ((System.Web.UI.WebControls.LinkButton)(sender)).CommandName.ToString() + ascendente;
+        string ordenadoPor = ((LinkButton)sender).CommandName.ToString() + ascendente;
 
         this.BuscarMisRecursos(ordenadoPor);
     }

@@ -259,8 +259,7 @@ public partial class Preferencia : PageBase
         }
         else
         {
-            EDIFICIO objE = null;
-            obj.EDIFICIO = objE;
+            obj.EDIFICIO = null;
         }
 
         if (this.cboSala.SelectedValue != string.Empty)
@@ -271,8 +270,7 @@ public partial class Preferencia : PageBase
         }
         else
         {
-            SALA objS = null;
-            obj.SALA = objS;
+            obj.SALA = null;
         }
 
         if (this.cboZonaHoraria.SelectedValue != string.Empty)
@@ -283,8 +281,7 @@ public partial class Preferencia : PageBase
         }
         else
         {
-            RALVAVEX.GRSalas.BC.TIME_ZONE objT = null;
-            obj.TIME_ZONE = objT;
+            obj.TIME_ZONE = null;
         }
 
         if (this.cboIdioma.SelectedValue != string.Empty)
@@ -295,8 +292,7 @@ public partial class Preferencia : PageBase
         }
         else
         {
-            RALVAVEX.GRSalas.BC.IDIOMA objI = null;
-            obj.IDIOMA = objI;
+            obj.IDIOMA = null;
         }
 
 
