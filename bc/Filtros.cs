@@ -47,6 +47,6 @@ namespace RALVAVEX.GRSalas.BC
     public class FiltroTipoRecurso : Filtro
     {
         public string DESCRIPCION { get; set; }
-        public bool? ACTIVO { get; set; }
+        public bool? BAJA { get; set; }
     }
 }

@@ -160,8 +160,8 @@ public partial class BuscarEdificio : PageBase, System.Web.SessionState.IRequire
                         StringBuilder sb = new StringBuilder();
                         StringWriter swA = new StringWriter(sb);
                         swA.WriteLine("<script>");
-                        String fuc_actualizar_busqueda = Request.Params["Fnc_Actualiza_Busqueda"].ToString();
-                        switch (fuc_actualizar_busqueda)
+                        String fnc_actualizar_busqueda = Request.Params["Fnc_Actualiza_Busqueda"].ToString();
+                        switch (fnc_actualizar_busqueda)
                         {
                             case ("ActualizaUsuario"):
                                 swA.WriteLine("window.parent.ActualizaBusquedaAbogado(" + LiteralScriptCodigo(idCodigo) + ",'ActualizaAbogado');");

@@ -8,7 +8,7 @@
         <li id="liMisSalas" runat="server" visible="false"><a href="#misSalas"><asp:Literal ID="litInfoMisSalas" runat="server" /></a></li>
         <li id="liMisRecursos" runat="server" visible="false"><a href="#misRecursos"><asp:Literal ID="litInfoMisRecursos" runat="server" /></a></li>
     </ul>
-    <div id="divMesanjeSinDatos" runat="server" visible="false">No tiene reservas, ni reservas pendientes en sus salas, ni recursos que gestionar.</div>
+    <div id="divMensajeSinDatos" runat="server" visible="false">No tiene reservas, ni reservas pendientes en sus salas, ni recursos que gestionar.</div>
     <div id="misReservas">
         <asp:GridView ID="grdMisReservas" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10"
             OnRowDataBound="grdMisReservas_RowDataBound" OnPageIndexChanging="grdMisReservas_PageIndexChanging">

@@ -135,7 +135,7 @@ public partial class _Default : PageBase
 
     private void AprobarReservas(GridView grd)
     {
-        bool btnAceptar = false;
+        bool registrosTratados = false;
         try
         {
             string idReserva;
@@ -155,14 +155,14 @@ public partial class _Default : PageBase
                             if (oRepeticion != null)
                             {
                                 oReserva.AceptaReserva(oRepeticion);
-                                btnAceptar = true;
+                                registrosTratados = true;
                             }                               
                         }
                     }
                 }
             }
 
-            if (btnAceptar)
+            if (registrosTratados)
             {
                 this.BuscarDatos();
 
@@ -181,7 +181,7 @@ public partial class _Default : PageBase
 
     private void RechazarReservas(GridView grd)
     {
-        bool btnAceptar = false;
+        bool registrosTratados = false;
         try
         {
             string idReserva;
@@ -201,14 +201,14 @@ public partial class _Default : PageBase
                             if (oRepeticion != null)
                             {
                                 oReserva.CancelaReserva(oRepeticion);
-                                btnAceptar = true;
+                                registrosTratados = true;
                             }                                
                         }
                     }
                 }
             }
 
-            if (btnAceptar)
+            if (registrosTratados)
             {
                 this.BuscarDatos();
 
@@ -227,7 +227,7 @@ public partial class _Default : PageBase
 
     private void AprobarRecursos()
     {
-        bool btnAceptar = false;
+        bool registrosTratados = false;
         try
         {
             string idReserva;
@@ -249,14 +249,14 @@ public partial class _Default : PageBase
                             if (oRepeticionTipoRecurso != null)
                             {
                                 oReserva.GestionaRecurso(oRepeticionTipoRecurso);
-                                btnAceptar = true;
+                                registrosTratados = true;
                             }                                
                         }
                     }
                 }
             }
 
-            if (btnAceptar)
+            if (registrosTratados)
             {
                 this.BuscarDatos();
 
@@ -559,11 +559,11 @@ public partial class _Default : PageBase
     {
         if (!liMisReservas.Visible && !liMisSalas.Visible && !liMisRecursos.Visible)
         {
-            divMesanjeSinDatos.Visible = true;
+            divMensajeSinDatos.Visible = true;
         }
         else
         {
-            divMesanjeSinDatos.Visible = false;
+            divMensajeSinDatos.Visible = false;
         }
     }
 

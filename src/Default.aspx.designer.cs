@@ -8,7 +8,7 @@ public partial class _Default
 {
     protected global::System.Web.UI.WebControls.Button btnNuevo;
     protected global::System.Web.UI.HtmlControls.HtmlGenericControl paginaPrincipal;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divMesanjeSinDatos;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divMensajeSinDatos;
     protected global::System.Web.UI.HtmlControls.HtmlGenericControl liMisReservas;
     protected global::System.Web.UI.WebControls.Literal litInfoMisReservas;
     protected global::System.Web.UI.HtmlControls.HtmlGenericControl liMisSalas;

@@ -92,9 +92,9 @@ public class Error : PageBase
                 smtpMail mail = new smtpMail(System.Configuration.ConfigurationManager.AppSettings["SmtpUsuario"],
                                              System.Configuration.ConfigurationManager.AppSettings["SmtpPw"],
                                              System.Configuration.ConfigurationManager.AppSettings["ServidorSmtp"]);
-                MailAddress mDesde = new MailAddress(System.Configuration.ConfigurationManager.AppSettings["ErrorMailReceptor"].ToString());
+                MailAddress mReceptor = new MailAddress(System.Configuration.ConfigurationManager.AppSettings["ErrorMailReceptor"].ToString());
 
-                mail.To.Add(mDesde);
+                mail.To.Add(mReceptor);
                 mail.From = new MailAddress(System.Configuration.ConfigurationManager.AppSettings["ErrorMailEmisor"].ToString());
                 mail.Body = CreaStringException(ex);
                 mail.Subject = strSubject + "Excepcion Lanzada en " + System.Configuration.ConfigurationManager.AppSettings["ErrorMailApliacion"];

@@ -297,7 +297,7 @@ public partial class BuscarTipoRecurso : PageBase
             FiltroTipoRecurso filtro = new FiltroTipoRecurso();
 
             filtro.DESCRIPCION = txtDescripcion.Text;
-            filtro.ACTIVO = chkBaja.Checked;
+            filtro.BAJA = chkBaja.Checked;
             if (GetSessionObject("OrdenadoPorAnterior") != null)
                 filtro.OrderColumn = GetSessionObject("OrdenadoPorAnterior").ToString();
             else
@@ -332,17 +332,17 @@ public partial class BuscarTipoRecurso : PageBase
                 FiltroTipoRecurso filtro = (FiltroTipoRecurso)GetSessionObject("FiltroAnterior");
 
                 txtDescripcion.Text = filtro.DESCRIPCION.ToString();
-                chkBaja.Checked = filtro.ACTIVO.Value;
+                chkBaja.Checked = filtro.BAJA.Value;
 
-                string OrderColum = "Descripcion";
+                string OrderColumn = "Descripcion";
                 if (filtro.OrderColumn != string.Empty)
-                    OrderColum = filtro.OrderColumn;
+                    OrderColumn = filtro.OrderColumn;
 
                 string OrderDirection = " asc";
                 if (filtro.OrderDirection != string.Empty)
                     OrderDirection = filtro.OrderDirection;
 
-                string OrdenadoPor = OrderColum + " " + OrderDirection;
+                string OrdenadoPor = OrderColumn + " " + OrderDirection;
 
                 BuscarDatos(OrdenadoPor);
                 SetSessionObject("IsAscending", OrderDirection);

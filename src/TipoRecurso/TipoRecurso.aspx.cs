@@ -227,18 +227,18 @@ public partial class TipoRecurso : PageBase
         obj.BAJA = chkBaja.Checked;
 
         int index;
-        int idIdioma = 0;
+        int numFila = 0;
         foreach (GridViewRow gr in grdDescripcion.Rows)
         {
             index = (grdDescripcion.PageSize * (grdDescripcion.PageIndex + 1) - grdDescripcion.PageSize) + gr.RowIndex;
             obj.TIPO_RECURSO_IDIOMA[index].ID_TIPO_RECURSO = obj.ID_TIPO_RECURSO;
             obj.TIPO_RECURSO_IDIOMA[index].DESC_TIPO_RECURSO = ((TextBox)gr.FindControl("txtDescripcion")).Text;
             obj.TIPO_RECURSO_IDIOMA[index].ID_IDIOMA = int.Parse(((TextBox)gr.FindControl("txtID_IDIOMA")).Text);
-            if (idIdioma == 0)
+            if (numFila == 0)
             {
                 obj.DESC_TIPO_RECURSO = obj.TIPO_RECURSO_IDIOMA[index].DESC_TIPO_RECURSO;
             }
-            idIdioma++;
+            numFila++;
 
         }
         this.SetSessionObject("TIPO_RECURSO", obj);
