@@ -173,7 +173,7 @@ namespace GRSalas.Tests.Web
             Assert.Equal(new[] { "Nueva " + marca }, Buscar("cboTipoRecurso", tipo.ToString()));
 
             nav.Evento("filaSeleccionada", "0");
-            Assert.Contains(recurso + "\" checked=\"checked\"", nav.Html);
+            Assert.Matches("cblTiposRecurso\\$\\d+\" checked=\"checked\" value=\"" + tipo + "\"", nav.Html);
             Assert.Matches("\\$\\.modal\\('<iframe src=\"BuscarUsuarioGesusu\\.aspx\"[\\s\\S]*function ActualizaUsuario\\(nombre, email\\) \\{\\s*document\\.getElementById\\('\\w*txtResponsable_txt'\\)\\.value = email;", nav.Html);
             nav.Post(new Dictionary<string, string> { [C + "txtNombre$txt"] = "Cambiada " + marca, [C + "ToolbarEdicion$btnGuardar"] = "Guardar" });
             Assert.Equal(new[] { "Cambiada " + marca }, Buscar("cboTipoRecurso", tipo.ToString()));
